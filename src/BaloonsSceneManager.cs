@@ -149,9 +149,8 @@ public class HorikBaloonPopper : MainGameScript
     private void askQ()
     {
         
-        // The check uses ">" on a count taken before this row is made, so each level produces
-        // rowsPerLevel + 1 rows; with rowsPerLevel 5, six rows come out before the level goes up.
-        if (askedThisLevel > rowsPerLevel)
+        // The count is taken before this row is made, so each level produces rowsPerLevel rows.
+        if (askedThisLevel >= rowsPerLevel)
         {
             askedThisLevel = 0;
             currentLevel++;
@@ -295,6 +294,7 @@ public class HorikBaloonPopper : MainGameScript
                 // On the last life every repeating call and tween is stopped so no further rows
                 // spawn or move after die(0).
                 canClick = false;
+                willEnd = true;
                 CancelInvoke();
                 DOTween.KillAll();
                 die(0);
@@ -356,6 +356,7 @@ public class HorikBaloonPopper : MainGameScript
                 if (lifeHUD.decreaseLifes() == 0) //if all lives used game over
                 {
                     canClick = false;
+                    willEnd = true;
                     CancelInvoke();
                     DOTween.KillAll();
                     die(0);

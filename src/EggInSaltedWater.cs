@@ -279,9 +279,7 @@ public class EggInSaltedWater : MainGameScript
     {
         yield return new WaitForSeconds(waitTime);
         Vector3 endPosition = new Vector3(glass.transform.position.x, spoon.transform.position.y, 0.0f);
-        // The time is measured from the egg, not the spoon, so this sideways move's speed depends
-        // on where the egg is.
-        float time = timeCalc.calcTime(egg.transform.position, endPosition);
+        float time = timeCalc.calcTime(spoon.transform.position, endPosition);
         spoon.transform.DOMoveX(endPosition.x, time).SetEase(Ease.Linear);
         yield return new WaitForSeconds(time + 0.001f);
 

@@ -33,8 +33,8 @@ public class LampPuzzle : MainGameScript
 
     private GameObject currentSelected;
     /// <summary>
-    /// Lamp outline pieces already tried wrongly with the current selection; cleared on a correct
-    /// placement so each wrong slot costs a life only once.
+    /// Lamp outline pieces already tried wrongly with the current selection; cleared when the
+    /// selection changes or on a correct placement, so each wrong slot costs a life only once.
     /// </summary>
     private List<GameObject> alreadyClicked;
     private bool canClick = true;
@@ -158,6 +158,7 @@ public class LampPuzzle : MainGameScript
                 currentSelected.transform.DOKill();
                 currentSelected.transform.localScale = Vector3.one;
             }
+            alreadyClicked.Clear();
             // Clicking the selected piece again deselects it.
             if (currentSelected == target)
             {

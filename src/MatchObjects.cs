@@ -220,9 +220,8 @@ public class MatchObjects : MainGameScript
            else
            {
                int badObjectRandom;
-               // The distractor index is drawn from the option count but used as an object index,
-               // and it must differ from the right object.
-               do{badObjectRandom = Random.Range(0, otherObjects.Length);} while (badObjectRandom == goodObjectIndex);
+               // The distractor's object index must differ from the right object.
+               do{badObjectRandom = Random.Range(0, otherObjects[i].children.Length);} while (badObjectRandom == goodObjectIndex);
                otherObjects[i].setCurrentChildIndex(badObjectRandom);
                ObjectSequence randomBackgroundChild = otherObjects[i].CurrentChild.GetComponent<ObjectSequence>();
                randomBackgroundChild.setCurrentChildIndex(Random.Range(0, randomBackgroundChild.children.Length));

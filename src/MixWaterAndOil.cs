@@ -168,9 +168,7 @@ public class MixWaterAndOil : MainGameScript
     {
 	yield return new WaitForSeconds (waitTime);
 	Vector3 endPos = new Vector3(glass.transform.position.x+1.5f,ink.transform.position.y, 0);
-	// The duration for the sideways move is measured to inkInitialPos, not to endPos, so its speed
-	// depends on the start point rather than the distance actually travelled.
-	float time = timeCalc.calcTime (ink.transform.position, inkInitialPos);
+	float time = timeCalc.calcTime (ink.transform.position, endPos);
 	ink.transform.DOMoveX (endPos.x, time).SetEase(Ease.Linear);
 	yield return new WaitForSeconds(time+0.01f);
 	ink.transform.DORotate (new Vector3 (0, 0, inkRotateZAngle),0.5f).SetEase(Ease.Linear);

@@ -946,13 +946,13 @@ public class PrepareJuice : MainGameScript
         {
             goodSirupIndex = Random.Range(0, sirups.Length);
         } while (sirups[goodSirupIndex].CurrentChildIndex == lastSirup);
-        lastSirup = sirups[goodSirupIndex].CurrentChildIndex;
+        lastSirup = (int)sirups[goodSirupIndex].CurrentChildIndex;
 
         do
         {
             goodFruitIndex = Random.Range(0, fruits.Length);
         } while (fruits[goodFruitIndex].CurrentChildIndex == lastFruit);
-        lastFruit = fruits[goodFruitIndex].CurrentChildIndex;
+        lastFruit = (int)fruits[goodFruitIndex].CurrentChildIndex;
 
         // The straw randomizer is refilled when it is empty, so the draw can go on across rounds;
         // the loop rejects a repeat of the previous straw.

@@ -1,0 +1,4 @@
+namespace EduUtils { }
+namespace EduUtils.Animation { }
+namespace EduUtils.Contest { }
+namespace EduUtils.Result { }
