@@ -54,6 +54,19 @@ namespace Player
             return sequence;
         }
 
+        /// <summary>Gives the object an ObjectSequence whose states are blank child sprites with the given names, with colliders when clickable.</summary>
+        public static ObjectSequence States(GameObject go, bool clickable, params string[] names)
+        {
+            ObjectSequence sequence = go.AddComponent<ObjectSequence>();
+            sequence.children = new GameObject[names.Length];
+            for (int i = 0; i < names.Length; i++)
+            {
+                sequence.children[i] = clickable ? Sprite(names[i], go) : Obj(names[i], go);
+                if (!clickable) sequence.children[i].AddComponent<SpriteRenderer>();
+            }
+            return sequence;
+        }
+
         /// <summary>Takes the object out of the running scene: Instantiate copies it in.</summary>
         public static T Prefab<T>(T component) where T : Component
         {
