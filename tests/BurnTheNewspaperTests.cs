@@ -1,3 +1,4 @@
+using EduUtils.Visual;
 using UnityEngine;
 using Xunit;
 
@@ -30,7 +31,7 @@ namespace Tests
                     Assert.True(bug.activeSelf, "a bug was burnt");
                 }
                 p.Ends(1);
-                Assert.Equal(3u, p["BurnHole"].GetComponent<EduUtils.Visual.ObjectSequence>().CurrentChildIndex);
+                Assert.Equal(3u, p["BurnHole"].GetComponent<ObjectSequence>().CurrentChildIndex);
             }
         }
     }

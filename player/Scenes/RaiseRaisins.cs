@@ -9,11 +9,11 @@ namespace Player
         /// times slower. All three at the water top win; one that sinks back to the bottom costs a life.
         /// </summary>
         [Game]
-        public static void RaiseRaisins(int lives = 3, float gameTime = 30)
+        public static void RaiseRaisins()
         {
             Camera();
             RaiseRaisins game = Add<RaiseRaisins>(Obj("Game"));
-            game.lifeHUD = Lives(lives);
+            game.lifeHUD = Lives();
             game.goodFX = Clip("good");
             game.badFX = Clip("bad");
             game.clickFX = Clip("click");
@@ -34,7 +34,7 @@ namespace Player
             top.size = new Vector2(8, 0.4f);
             top.isTrigger = true;
 
-            game.gameTime = gameTime;
+            game.gameTime = 30;
             game.minIncreaseAmount = 0.5f;
             game.maxIncreaseAmount = 1;
             game.timeCalcSpeed = 0.3f;
