@@ -12,6 +12,7 @@ namespace Tests
             using (Play p = new Play("MakeSugarCandy", 1))
             {
                 MakeSugarCandy game = p["Game"].GetComponent<MakeSugarCandy>();
+                p.Wait(0.5f);
                 p.Click("Machine");
                 Assert.False(game.canSugarMachineClick);
                 for (int slot = 1; slot >= 0; slot--)

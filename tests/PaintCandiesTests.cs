@@ -13,6 +13,7 @@ namespace Tests
             using (Play p = new Play("PaintCandies", 1))
             {
                 ObjectSequence brush = p["Brush"].GetComponent<ObjectSequence>();
+                p.Wait(0.5f);
                 p.Click("PaintR");
                 Assert.Equal(0u, brush.CurrentChildIndex);
                 foreach (string name in new[] { "PaintY", "Candy0", "PaintR", "Candy0", "Plate" }) p.Click(name);
