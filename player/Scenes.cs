@@ -54,6 +54,21 @@ namespace Player
             return sequence;
         }
 
+        /// <summary>A sequence that is only shown, never clicked: like Seq, without a collider.</summary>
+        public static ObjectSequence Shown(string name, int count, GameObject parent = null, float x = 0, float y = 0)
+        {
+            GameObject go = Obj(name, parent, x, y);
+            go.AddComponent<SpriteRenderer>();
+            ObjectSequence sequence = go.AddComponent<ObjectSequence>();
+            sequence.children = new GameObject[count];
+            for (int i = 0; i < count; i++)
+            {
+                sequence.children[i] = Obj(name + "_" + i, go);
+                sequence.children[i].AddComponent<SpriteRenderer>();
+            }
+            return sequence;
+        }
+
         /// <summary>Takes the object out of the running scene: Instantiate copies it in.</summary>
         public static T Prefab<T>(T component) where T : Component
         {
