@@ -43,15 +43,22 @@ namespace Player
         /// <summary>A clickable sprite whose states are blank child sprites named name_0, name_1, ...</summary>
         public static ObjectSequence Seq(string name, int count, GameObject parent = null, float x = 0, float y = 0, float w = 1, float h = 1)
         {
-            GameObject go = Sprite(name, parent, x, y, w, h);
-            ObjectSequence sequence = go.AddComponent<ObjectSequence>();
-            sequence.children = new GameObject[count];
-            for (int i = 0; i < count; i++)
-            {
-                sequence.children[i] = Obj(name + "_" + i, go);
-                sequence.children[i].AddComponent<SpriteRenderer>();
-            }
-            return sequence;
+            return States(Sprite(name, parent, x, y, w, h), false, Names(name, count));
+        }
+
+        /// <summary>A sequence that is only shown, never clicked: like Seq, without a collider.</summary>
+        public static ObjectSequence Shown(string name, int count, GameObject parent = null, float x = 0, float y = 0)
+        {
+            GameObject go = Obj(name, parent, x, y);
+            go.AddComponent<SpriteRenderer>();
+            return States(go, false, Names(name, count));
+        }
+
+        static string[] Names(string name, int count)
+        {
+            string[] names = new string[count];
+            for (int i = 0; i < count; i++) names[i] = name + "_" + i;
+            return names;
         }
 
         /// <summary>Gives the object an ObjectSequence whose states are blank child sprites with the given names, with colliders when clickable.</summary>
