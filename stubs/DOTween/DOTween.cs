@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InSine, OutQuad, InOutCubic }
+    public enum Ease { Linear, InSine, OutQuad, InOutCubic }
     public enum LoopType { Restart, Yoyo, Incremental }
     public enum RotateMode { Fast, FastBeyond360 }
     public delegate void TweenCallback();
@@ -100,7 +100,7 @@ namespace DG.Tweening
             killed = true;
         }
 
-        public void Goto(float to, bool andPlay = false)
+        public void Goto(float to)
         {
             if (killed || TargetGone) return;
             Begin();

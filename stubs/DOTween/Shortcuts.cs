@@ -40,11 +40,6 @@ namespace DG.Tweening
             return To(t, duration, () => t.localScale, v => t.localScale = v, from => endValue);
         }
 
-        public static Tweener DOScale(this Transform t, float endValue, float duration)
-        {
-            return t.DOScale(new Vector3(endValue, endValue, endValue), duration);
-        }
-
         public static Tweener DORotate(this Transform t, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
         {
             return To(t, duration, () => t.eulerAngles, v => t.eulerAngles = v, from => mode == RotateMode.FastBeyond360 ? endValue : from + new Vector3(Shortest(endValue.x - from.x), Shortest(endValue.y - from.y), Shortest(endValue.z - from.z)));

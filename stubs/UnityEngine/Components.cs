@@ -27,7 +27,6 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite;
         public Color color = Color.white;
     }
 
@@ -49,7 +48,6 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public Vector3 GetPosition(int index) { return positions[index]; }
     }
 
     public class Camera : Behaviour
@@ -178,7 +176,7 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public bool isKinematic;
-        public Vector2 velocity;
+        internal Vector2 velocity;
         internal EdgeCollider2D edge;
         internal int segment;
         internal float speed;
@@ -187,7 +185,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider;
-        public GameObject gameObject { get { return collider.gameObject; } }
     }
 
     public class AnimationEvent
@@ -211,7 +208,6 @@ namespace UnityEngine
         internal float played = -1;
 
         public void Play(string stateName, int layer) { state = stateName; played = 0; }
-        public void Play(string stateName) { Play(stateName, -1); }
 
         internal void Advance(float dt)
         {

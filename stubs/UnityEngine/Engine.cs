@@ -368,11 +368,6 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
         }
 
-        public static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invokes.Exists(i => i.target == (object)target && i.method == method);
-        }
-
         static void RunInvokes()
         {
             foreach (Invocation inv in invokes.ToArray())
