@@ -130,8 +130,11 @@ namespace Player
             string text = go.name + ": active " + go.activeInHierarchy + ", position " + go.transform.position;
             ObjectSequence sequence = go.GetComponent<ObjectSequence>();
             if (sequence != null) text += ", child " + sequence.CurrentChildIndex;
+            float z = go.transform.eulerAngles.z;
+            if (z != 0) text += ", rotation " + z.ToString("0.00");
             SpriteRenderer r = go.GetComponent<SpriteRenderer>();
             if (r != null) text += ", colour " + r.color;
+            if (r != null && r.sprite != null) text += ", sprite " + r.sprite.name;
             return text;
         }
     }

@@ -177,6 +177,9 @@ public class Crush : MainGameScript
 
     private void selectCell(GameObject cell)
     {
+        for (int i = 0; i < grid.rows; i++)
+            for (int j = 0; j < grid.cols; j++)
+                grid[i][j].GetComponent<SpriteRenderer>().sprite = grid[i][j] == cell ? highlightCell : normalCell;
     }
 
     private enum CheckDirection

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -24,6 +25,12 @@ namespace Tests
                 Assert.True(p["FlowerInGlass"].activeSelf);
                 p.Click("Perfume");
                 p.Click("Glass");
+                Animator head = p["FlowerInGlass/Head"].GetComponent<Animator>();
+                p.Until(() => head.state == "coloreaza_floare", 6, "first turn of the clock");
+                Transform hour = p["Clock/Hour"].transform;
+                float z = hour.eulerAngles.z;
+                p.Wait(0.05f);
+                Assert.NotEqual(z, hour.eulerAngles.z);
                 p.Ends(1, 6);
             }
         }

@@ -30,7 +30,9 @@ namespace Tests
                         if (n[0] < 0 || n[1] >= g.cols || !Candy(g, i, j).movable || !Candy(g, n[0], n[1]).movable) continue;
                         int bad = BadClicks(p);
                         p.Click(g[i][j]);
+                        Assert.Equal("highlightCell", g[i][j].GetComponent<SpriteRenderer>().sprite.name);
                         p.Click(g[n[0]][n[1]]);
+                        Assert.Equal("normalCell", g[i][j].GetComponent<SpriteRenderer>().sprite.name);
                         if (BadClicks(p) == bad) return;
                     }
             Assert.Fail("no swap found");

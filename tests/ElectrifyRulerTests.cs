@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using EduUtils.Visual;
 using UnityEngine;
 using Xunit;
@@ -17,17 +19,23 @@ namespace Tests
                 p.Wait(0.1f);
                 p.Click("AbovePapers");
                 Assert.Equal(0u, head.CurrentChildIndex);
-                p.Click("Ruler");
-                foreach (string arrow in new[] { "ArrowL", "ArrowR" })
+                for (int round = 0; round < 2; round++)
                 {
-                    Vector3 a = p[arrow].transform.position;
-                    Host.Mouse(a.x, a.y);
+                    p.Until(() => game.canRulerClick, 4, "ruler clickable");
+                    p.Click("Ruler");
+                    foreach (string arrow in new[] { "ArrowL", "ArrowR" })
+                    {
+                        Vector3 a = p[arrow].transform.position;
+                        Host.Mouse(a.x, a.y);
+                    }
+                    Assert.Equal(1u, head.CurrentChildIndex);
+                    p.Until(() => game.canAbovePapersClick, 3, "drop click allowed");
+                    p.Click("AbovePapers");
+                    Assert.Equal(2u, head.CurrentChildIndex);
+                    Assert.Equal(game.rulerElectrifiedPosition.position, p["Ruler"].transform.position);
+                    float rulerY = p["Ruler"].transform.position.y;
+                    p.Until(() => game.papers.All(paper => Math.Abs(paper.position.y - rulerY) < 0.001f), 2.9f, "papers at the ruler");
                 }
-                Assert.Equal(1u, head.CurrentChildIndex);
-                p.Until(() => game.canAbovePapersClick, 3, "drop click allowed");
-                p.Click("AbovePapers");
-                Assert.Equal(2u, head.CurrentChildIndex);
-                Assert.Equal(game.rulerElectrifiedPosition.position, p["Ruler"].transform.position);
                 p.Ends(1, 10);
                 Assert.Contains("END GAME GOOD", p.Log);
             }

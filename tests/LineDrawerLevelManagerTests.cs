@@ -7,20 +7,30 @@ namespace Tests
     [Collection("engine")]
     public class LineDrawerLevelManagerTests
     {
+        /// <summary>Draws a line from under the ball down towards the cup (dir 1 right, -1 left) and starts.</summary>
+        static void DrawAndStart(Play p, string level, int dir)
+        {
+            Vector3 ball = p[level + "(Clone)/Ball"].transform.position;
+            Host.Mouse(ball.x - dir, ball.y - 1.5f);
+            Host.Press();
+            for (int i = 1; i <= 3; i++) Host.Mouse(ball.x + dir * (i - 1), ball.y - 1.5f - 0.5f * i);
+            Host.Release();
+            Assert.NotNull(p[level + "(Clone)/lineHolder0"].GetComponent<EdgeCollider2D>());
+            p.Click("StartBtn");
+            p.Click("StartBtn");
+        }
+
         [Fact]
-        public void BallSlidesAlongTheDrawnLineIntoTheCup()
+        public void BallSlidesAlongTheDrawnLineIntoTheCupOnBothLevels()
         {
             using (Play p = new Play("LineDrawerLevelManager", 1))
             {
                 p.Wait(0.1f);
-                Vector3 ball = p["LevelA(Clone)/Ball"].transform.position;
-                Host.Mouse(ball.x - 1, ball.y - 1.5f);
-                Host.Press();
-                for (int i = 1; i <= 3; i++) Host.Mouse(ball.x - 1 + i, ball.y - 1.5f - 0.5f * i);
-                Host.Release();
-                Assert.NotNull(p["LevelA(Clone)/lineHolder0"].GetComponent<EdgeCollider2D>());
-                p.Click("StartBtn");
-                p.Click("StartBtn");
+                DrawAndStart(p, "LevelA", 1);
+                p.Until(() => Host.Find("LevelB(Clone)") != null, 10, "LevelB");
+                Assert.Null(Host.Find("LevelA(Clone)"));
+                Assert.Empty(p.Results);
+                DrawAndStart(p, "LevelB", -1);
                 p.Ends(1, 10);
                 Assert.Contains("end game good!", p.Log);
                 Assert.True(p["Life0"].activeSelf && p["Life2"].activeSelf);

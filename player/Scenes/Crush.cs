@@ -20,7 +20,11 @@ namespace Player
             crush.popFX = Clip("pop");
             crush.badFX = Clip("bad");
             crush.clickFX = Clip("click");
+            crush.normalCell = new Sprite { name = "normalCell" };
+            crush.highlightCell = new Sprite { name = "highlightCell" };
             crush.grid = CandyGrid("Grid", rows, cols, 2);
+            foreach (Transform row in crush.grid.transform)
+                foreach (Transform cell in row) cell.GetComponent<SpriteRenderer>().sprite = crush.normalCell;
             crush.invisibleGrid = CandyGrid("SpawnGrid", rows, cols, 2 + rows);
             crush.specialTargetPositions = new[] { Obj("EggSlot0", null, 5, 3).transform };
             crush.specialAnimator = Obj("EggAnimator").AddComponent<EggAnimator>();

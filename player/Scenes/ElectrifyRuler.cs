@@ -5,7 +5,7 @@ namespace Player
 {
     public static partial class Scenes
     {
-        /// <summary>Click the ruler, rub it across the two arrows, then click above the papers.</summary>
+        /// <summary>Click the ruler, rub it across the two arrows, then click above the papers; twice.</summary>
         [Game]
         public static void ElectrifyRuler()
         {
@@ -27,8 +27,7 @@ namespace Player
             game.scientistHead = Seq("Head", 4, null, 5, -2, 2, 2);
             game.canRulerClick = true;
             game.paperAveregeSpeed = 1;
-            game.electrifyDuration = 1;
-            game.toAsk = 1;
+            game.toAsk = 2;
             game.rulerMoveToElectrify = 2;
         }
     }

@@ -6,7 +6,8 @@ namespace Player
     {
         /// <summary>
         /// Draw a line under the ball, then press start: the ball slides along it off its end into the cup;
-        /// without one it falls on the floor and a life is lost.
+        /// without one it falls on the floor and a life is lost. LevelA has the cup on the right,
+        /// LevelB on the left; finishing LevelB wins.
         /// </summary>
         [Game]
         public static void LineDrawerLevelManager(int lives = 3)
@@ -19,23 +20,23 @@ namespace Player
             manager.clickFX = Clip("click");
             manager.startButton = Sprite("StartBtn", null, 0, -3, 2, 1);
             manager.restartButton = Sprite("RestartBtn", null, -5, 4, 2, 1);
-            manager.levels = new[] { LineLevel("LevelA") };
+            manager.levels = new[] { LineLevel("LevelA", 2, 6.5f), LineLevel("LevelB", -2, -6.5f) };
         }
 
-        /// <summary>A level prefab: the ball at (2, 3) above the floor, the cup to its right.</summary>
-        static LineDrawerLevel LineLevel(string name)
+        /// <summary>A level prefab: the ball at (ballX, 3) above the floor, the cup at (cupX, -3).</summary>
+        static LineDrawerLevel LineLevel(string name, float ballX, float cupX)
         {
             GameObject root = Obj(name);
             LineDrawerLevel level = root.AddComponent<LineDrawerLevel>();
             level.bg = Sprite("Bg", root, 0, -4.5f, 18, 1);
-            GameObject water = Obj("Water", root, 6.5f, -3);
+            GameObject water = Obj("Water", root, cupX, -3);
             level.water = water.AddComponent<Animator>();
             level.water.enabled = false;
             level.goodEffectPrefab = Effect("GoodEffect");
-            GameObject ball = Sprite("Ball", root, 2, 3, 0.5f, 0.5f);
+            GameObject ball = Sprite("Ball", root, ballX, 3, 0.5f, 0.5f);
             level.mainBody = ball.AddComponent<Rigidbody2D>();
             level.mainBody.isKinematic = true;
-            Sprite("Goal", root, 6.5f, -3, 3, 2).GetComponent<BoxCollider2D>().isTrigger = true;
+            Sprite("Goal", root, cupX, -3, 3, 2).GetComponent<BoxCollider2D>().isTrigger = true;
             root.SetActive(false);
             return Prefab(level);
         }

@@ -27,6 +27,7 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
+        public Sprite sprite;
         public Color color = Color.white;
     }
 

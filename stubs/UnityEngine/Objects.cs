@@ -194,6 +194,15 @@ namespace UnityEngine
 
         static float Div(float a, float b) { return b == 0 ? a : a / b; }
 
+        /// <summary>Angles read back as Unity gives them, each in [0, 360).</summary>
+        static Vector3 Wrap(Vector3 e) { return new Vector3(Wrap(e.x), Wrap(e.y), Wrap(e.z)); }
+
+        static float Wrap(float a)
+        {
+            float w = a - 360f * (float)Math.Floor(a / 360f);
+            return w >= 360f ? 0f : w;
+        }
+
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
@@ -201,7 +210,7 @@ namespace UnityEngine
 
         public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
         public Vector3 localScale { get { return scale; } set { scale = value; } }
-        public Vector3 localEulerAngles { get { return localEuler; } set { localEuler = value; } }
+        public Vector3 localEulerAngles { get { return Wrap(localEuler); } set { localEuler = value; } }
 
         public Vector3 lossyScale
         {
@@ -215,7 +224,7 @@ namespace UnityEngine
 
         public Vector3 eulerAngles
         {
-            get { return (object)parentT == null ? localEuler : parentT.eulerAngles + localEuler; }
+            get { return Wrap((object)parentT == null ? localEuler : parentT.eulerAngles + localEuler); }
             set { localEuler = (object)parentT == null ? value : value - parentT.eulerAngles; }
         }
 
