@@ -233,6 +233,7 @@ public class Crush : MainGameScript
                         aCandy.transform.localPosition = Vector3.zero;
                         candyElements.Add(aCandy);
                         aCandy.name = "candy" + candyElements.Count.ToString();
+                        hasAnim = true;
                     }
                 }
             }
@@ -318,9 +319,9 @@ public class Crush : MainGameScript
                 }
                 else
                 {
-                    // A candy on the bottom row that reports BottomedOut is a special: it flies to
-                    // the next target slot and leaves the board.
-                    if (element.BottomedOut())
+                    // A candy on the bottom row that reports BottomedOut is a special: until enough
+                    // have flown, it flies to the next target slot and leaves the board.
+                    if (bottomedOutSpecials < toBottomOutSpecialBeforeEnd && element.BottomedOut())
                     {
                         removable.Add(element);
                         // specialTargetPositions needs at least toBottomOutSpecialBeforeEnd
@@ -341,11 +342,11 @@ public class Crush : MainGameScript
                     element.transform.parent = grid[element.position.x][element.position.y].transform;
                     element.isFalling = true;
                     CrushCandyElement temp = element;
-                    element.transform.DOBlendableMoveBy(Vector3.zero - element.transform.localPosition,
+                    element.transform.DOBlendableLocalMoveBy(Vector3.zero - element.transform.localPosition,
                         timeCalc.calcTime(element.transform.localPosition, Vector3.zero)).SetEase(Ease.Linear).OnComplete(() => doneFall(temp));
                 }
             }
-            if (element.isFalling)
+            if (element.isFalling || element.isBlocking)
             {
                 hasAnimation = true;
             }
@@ -354,8 +355,8 @@ public class Crush : MainGameScript
         // it.
         foreach (CrushCandyElement element in removable) candyElements.Remove(element);
 
-        // Refilling waits until nothing is falling, so new candies are not spawned into cells a
-        // falling candy is about to take.
+        // Refilling waits until nothing is falling or exploding, so new candies are not spawned
+        // into cells a falling candy is about to take.
         if (!hasAnimation)
         {
             hasAnim = false;

@@ -126,7 +126,7 @@ public class EggInSaltedWater : MainGameScript
             {
                 canEggPlaceClick = false;
                 sManager.Play(clickFXClip);
-                canSaltBoxClick = true;
+                canSaltBoxClick = false;
 
                 if (isTutorialOn)
                 {

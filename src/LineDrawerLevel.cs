@@ -64,6 +64,7 @@ public class LineDrawerLevel : MonoBehaviour
 
     private void mainBodyTrigger(ColliderEventSystem eventTarget, Collider2D other)
     {
+        if (!canTakeLife) return;
         canTakeLife = false;
         water.enabled = true;
 	if (PlayGoodOrBadSound != null)

@@ -59,6 +59,41 @@ namespace Tests
         }
 
         [Fact]
+        public void CandiesFallOntoTheCellsOfAScaledGrid()
+        {
+            using (Play p = new Play(() => { Scenes.Crush(); Host.Find("Grid").transform.localScale = new Vector3(0.5f, 0.5f, 1); }, 1))
+            {
+                GridRep g = p["Grid"].GetComponent<GridRep>();
+                p.Until(() => Settled(g), 30, "a settled board");
+                Host.Step();
+                Swap(p, g);
+                p.Until(() => !Settled(g), 1, "the swap");
+                p.Until(() => Settled(g), 30, "a settled board");
+                for (int i = 0; i < g.rows; i++)
+                    for (int j = 0; j < g.cols; j++)
+                        Assert.True(Candy(g, i, j).transform.localPosition.magnitude < 0.01f, "candy off cell " + i + "_" + j);
+            }
+        }
+
+        [Fact]
+        public void BoardIsJudgedStuckOnlyOnceRefilled()
+        {
+            using (Play p = new Play(() => Scenes.Crush(rows: 3, cols: 3), 4))
+            {
+                GridRep g = p["Grid"].GetComponent<GridRep>();
+                while (p.Results.Count == 0)
+                {
+                    p.Until(() => Settled(g) || p.Results.Count > 0, 30, "a settled board");
+                    if (p.Results.Count > 0) break;
+                    Host.Step();
+                    if (Settled(g) && p.Results.Count == 0) Swap(p, g);
+                }
+                Assert.True(Settled(g));
+                p.Ends(0, 1);
+            }
+        }
+
+        [Fact]
         public void BoardWithoutSwapsIsLost()
         {
             using (Play p = new Play(() => Scenes.Crush(rows: 2, cols: 2), 1))

@@ -23,6 +23,8 @@ namespace Tests
                 Assert.Equal(-1f, p["Egg"].transform.position.y, 3);
                 Host.Down(p["Egg"]);
                 Host.Down(p["EggSpot"]);
+                Host.Down(p["SaltBox"]);
+                Assert.False(game.canGlassClick);
                 p.Wait(1.5f);
                 for (int i = 0; i < 3; i++)
                 {

@@ -38,6 +38,27 @@ namespace Tests
         }
 
         [Fact]
+        public void BallThatTouchesTheFloorBeforeTheCupRetriesTheLevel()
+        {
+            using (Play p = new Play("LineDrawerLevelManager", 1))
+            {
+                p.Wait(0.1f);
+                Host.Mouse(1, 1.5f);
+                Host.Press();
+                Host.Mouse(2.5f, -1.5f);
+                Host.Mouse(4, -4.5f);
+                Host.Mouse(6.5f, -3.5f);
+                Host.Release();
+                p.Click("StartBtn");
+                p.Wait(4);
+                Assert.False(p["Life2"].activeSelf);
+                Assert.Null(Host.Find("LevelB(Clone)"));
+                Assert.NotNull(Host.Find("LevelA(Clone)"));
+                Assert.Empty(p.Results);
+            }
+        }
+
+        [Fact]
         public void BallFallsOnTheFloorWithoutALine()
         {
             using (Play p = new Play(() => Scenes.LineDrawerLevelManager(lives: 1), 1))

@@ -69,11 +69,6 @@ namespace DG.Tweening
             return tw;
         }
 
-        public static Tweener DOBlendableMoveBy(this Transform t, Vector3 byValue, float duration, bool snapping = false)
-        {
-            return By(t, duration, byValue, d => t.position = t.position + d);
-        }
-
         public static Tweener DOBlendableLocalMoveBy(this Transform t, Vector3 byValue, float duration, bool snapping = false)
         {
             return By(t, duration, byValue, d => t.localPosition = t.localPosition + d);
