@@ -84,7 +84,6 @@ namespace Tests
                 while (p.Results.Count == 0)
                 {
                     p.Until(() => Settled(g) || p.Results.Count > 0, 30, "a settled board");
-                    if (p.Results.Count > 0) break;
                     Host.Step();
                     if (Settled(g) && p.Results.Count == 0) Swap(p, g);
                 }
